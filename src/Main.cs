@@ -2453,9 +2453,9 @@ namespace SolraRia
         /// </summary>
         private void Main_Shown(object sender, EventArgs e)
         {
-            // Passes the executable's file name with its leading backslash: for C:\Apps\Tool.exe
-            // the value is \Tool.exe.
-            string _currentAppFilepath = Application.ExecutablePath.Substring(Application.ExecutablePath.LastIndexOf("\\"));
+            // Passes the executable's file name with its leading separator: for C:\Apps\Tool.exe
+            // the value is \Tool.exe, for /opt/apps/Tool.exe it is /Tool.exe.
+            string _currentAppFilepath = Application.ExecutablePath.Substring(Application.ExecutablePath.LastIndexOf(Path.DirectorySeparatorChar));
             Thread t = new Thread(new Updater(_currentAppFilepath).CheckUpdate);
             t.Start();
         }
