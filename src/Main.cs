@@ -40,8 +40,8 @@ namespace SolraRia
         ObservableCollection<Keyword> _KeywordsObj;
         CancellationTokenSource cancelToken;
         /// <summary>
-        /// Source list for SearchKeyword's prefix filter; the search, sort, render and export paths
-        /// all work on _finalcol instead.
+        /// Not read: SearchKeyword's prefix filter, like the search, sort, render and export paths,
+        /// works on _finalcol.
         /// </summary>
         List<Keyword> _maincol = new List<Keyword>();
         /// <summary>
@@ -208,9 +208,9 @@ namespace SolraRia
         /// </summary>
         public async void GetKeyword(string keyword, string selected)
         {
-            // A null seed text or an empty source list only shows a message; nothing is reset,
-            // fetched or rendered.
-            if (keyword == null || selected == "")
+            // A null or empty seed text or an empty source list only shows a message; nothing is
+            // reset, fetched or rendered.
+            if (string.IsNullOrEmpty(keyword) || selected == "")
             {
                 if (MessageBox.Show("Please enter seed keyword and select source.", "Search Keyword", MessageBoxButtons.OK, MessageBoxIcon.Asterisk) == DialogResult.OK)
                 {
@@ -225,9 +225,9 @@ namespace SolraRia
                 _KeywordsObj = new ObservableCollection<Keyword>();
                 cancelToken = new CancellationTokenSource();
 
-                // Each line becomes one seed, kept exactly as given; the worker runs every seed
-                // against every selected site.
-                _keywordlist = keyword.Split('\n').ToList();
+                // Each non-empty line becomes one seed, without its line end ("\n" or "\r\n"); the
+                // worker runs every seed against every selected site.
+                _keywordlist = keyword.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries).ToList();
                 // The order of the codes in selected decides the site visiting order and therefore
                 // the header order.
                 _websitelists = GetWebsiteList(selected);
@@ -1691,10 +1691,11 @@ namespace SolraRia
         }
 
         /// <summary>
-        /// Lists entries of _maincol whose names start with the given text, using the
+        /// Lists entries of _finalcol, the search results, whose names start with the given text, using the
         /// culture-sensitive, case-sensitive StartsWith overload. Each row has fixed cells for the
         /// Amazon UK, eBay US, Bing US, Walmart and Google US ranks, with the typed text in the
-        /// second column. The rows are rendered into the base template.
+        /// second column. The rows are rendered into the base template, its {websites} placeholder
+        /// blanked.
         /// </summary>
         public void SearchKeyword(string keyword)
         {
@@ -1704,7 +1705,7 @@ namespace SolraRia
 
             if (keyword != null && !string.IsNullOrEmpty(keyword))
             {
-                var contains = _maincol.Where(x => x.KeywordName.StartsWith(keyword)).ToList();
+                var contains = _finalcol.Where(x => x.KeywordName.StartsWith(keyword)).ToList();
 
                 foreach (var item in contains)
                 {
@@ -1716,14 +1717,14 @@ namespace SolraRia
                         "<td class='w10'>" + item.GoogleRankUS + "</td>" +
                         "<td></td>" + "<td></td>" + "</tr>";
                 }
-                keywords.InnerHtml = tbltmp.Replace("{data}", bodydata);
+                keywords.InnerHtml = tbltmp.Replace("{data}", bodydata).Replace("{websites}", "");
 
             }
             else
             {
                 // With null or empty text every entry is listed, and the second column shows that
                 // empty value.
-                foreach (var item in _maincol)
+                foreach (var item in _finalcol)
                 {
                     bodydata = bodydata + "<tr class='tbltext'><td class='w20'>" + item.KeywordName + "</td><td class='w10'>" + keyword + "</td>" +
                      " <td class='w10'>" + item.AmazonRankUK + "</td>" +
@@ -1733,7 +1734,7 @@ namespace SolraRia
                         "<td class='w10'>" + item.GoogleRankUS + "</td>" +
                         "<td></td>" + "<td></td>" + "</tr>";
                 }
-                keywords.InnerHtml =tbltmp.Replace("{data}",bodydata );
+                keywords.InnerHtml =tbltmp.Replace("{data}",bodydata ).Replace("{websites}", "");
             }
         }
 
@@ -1742,8 +1743,8 @@ namespace SolraRia
         /// <summary>
         /// Expands a seed two levels with GetAmazonKeyword and maps each trimmed second-level
         /// suggestion to the counter value at the time it is first added. Both levels run in nested
-        /// Parallel.ForEach loops, and the result still depends on _mainkeyword through the
-        /// fetcher.
+        /// Parallel.ForEach loops, so the map and the counter are updated under a lock, and the
+        /// result still depends on _mainkeyword through the fetcher.
         /// </summary>
         public Dictionary<string, int> AmazonTotalkeyword(string keyword, string region)
         {
@@ -1758,11 +1759,14 @@ namespace SolraRia
 
                     // Trimming before the lookup folds names that differ only by the spaces the
                     // fetcher leaves where quotes were.
-                    if (!keywordlist.ContainsKey(re.Trim()))
+                    lock (keywordlist)
                     {
-                        keywordlist.Add(re.Trim(), i);
+                        if (!keywordlist.ContainsKey(re.Trim()))
+                        {
+                            keywordlist.Add(re.Trim(), i);
+                        }
+                        i++;
                     }
-                    i++;
                 });
             });
             return keywordlist;
@@ -1847,11 +1851,14 @@ namespace SolraRia
                 Parallel.ForEach(GetWalmartKeyword(res), re =>
                 {
 
-                    if (!keywordlist.ContainsKey(re.Trim()))
+                    lock (keywordlist)
                     {
-                        keywordlist.Add(re.Trim(), i);
+                        if (!keywordlist.ContainsKey(re.Trim()))
+                        {
+                            keywordlist.Add(re.Trim(), i);
+                        }
+                        i++;
                     }
-                    i++;
                 });
             });
             return keywordlist;
@@ -2056,11 +2063,14 @@ namespace SolraRia
                 Parallel.ForEach(GetGoogleKeyword(res, region), re =>
                 {
 
-                    if (!keywordlist.ContainsKey(re.Trim()))
+                    lock (keywordlist)
                     {
-                        keywordlist.Add(re.Trim(), i);
+                        if (!keywordlist.ContainsKey(re.Trim()))
+                        {
+                            keywordlist.Add(re.Trim(), i);
+                        }
+                        i++;
                     }
-                    i++;
                 });
             });
             return keywordlist;
@@ -2217,12 +2227,6 @@ namespace SolraRia
                         writer.WriteField("BingIN");
                         sb.Append(",");
                     }
-                    if (_websitelists.Contains(WebSites.EbayIN))
-                    {
-
-                        writer.WriteField("EbayIN");
-                        sb.Append(",");
-                    }
                     if (_websitelists.Contains(WebSites.GoogleUS))
                     {
                         writer.WriteField("GoogleUS");
@@ -2316,11 +2320,6 @@ namespace SolraRia
                             writer.WriteField(item.BingRankIN);
                             sb.Append(",");
                         }
-                        if (_websitelists.Contains(WebSites.EbayIN))
-                        {
-                            writer.WriteField(item.EbayRankIN);
-                            sb.Append(",");
-                        }
                         if (_websitelists.Contains(WebSites.GoogleUS))
                         {
                             writer.WriteField(item.GoogleRankUS);
@@ -2398,15 +2397,16 @@ namespace SolraRia
         }
 
         /// <summary>
-        /// Asks before quitting. Application.Exit closes the open forms, which raises
-        /// Main_FormClosing, and that ends the process.
+        /// Asks before quitting. Close raises Main_FormClosing, and that ends the process; it comes
+        /// first because under Mono, ending the process from inside Application.Exit's closing of
+        /// the forms hangs.
         /// </summary>
         public void exit()
         {
             if (MessageBox.Show("Do you really want to exit ?", "Exit", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
             {
-                Application.Exit();
                 Close();
+                Application.Exit();
             }
         }
 

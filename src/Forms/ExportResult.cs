@@ -123,8 +123,6 @@ namespace SolraRia.Forms
                     { csv.WriteField("BingAU"); js.Append(","); }
                 if (_websitelists.Contains(WebSites.BingIN))
                     { csv.WriteField("BingIN"); js.Append(","); }
-                if (_websitelists.Contains(WebSites.EbayIN))
-                    { csv.WriteField("EbayIN"); js.Append(","); }
                 if (_websitelists.Contains(WebSites.GoogleUS))
                     { csv.WriteField("GoogleUS"); js.Append(","); }
                 if (_websitelists.Contains(WebSites.GoogleAU))
@@ -167,8 +165,6 @@ namespace SolraRia.Forms
                     { csv.WriteField(val.BingRankAU); js.Append(","); }
                     if (_websitelists.Contains(WebSites.BingIN))
                     { csv.WriteField(val.BingRankIN); js.Append(","); }
-                    if (_websitelists.Contains(WebSites.EbayIN))
-                    { csv.WriteField(val.EbayRankIN); js.Append(","); }
                     if (_websitelists.Contains(WebSites.GoogleUS))
                     { csv.WriteField(val.GoogleRankUS); js.Append(","); }
                     if (_websitelists.Contains(WebSites.GoogleAU))

@@ -69,7 +69,7 @@ namespace Mono.WebKit
         /// Loads a page later on the UI thread, as a real engine does: from the file the address
         /// names, or from html where that is given.
         /// </summary>
-        internal void Open(string url, string html)
+        internal void Open(string url, string html, bool print = true)
         {
             Uri uri = Path.IsPathRooted(url) ? new Uri(Path.GetFullPath(url)) : new Uri(url);
             control.BeginInvoke((MethodInvoker)(() =>
@@ -87,7 +87,8 @@ namespace Mono.WebKit
                     pages.Add(this);
                 }
                 LoadFinished?.Invoke(this, new LoadFinishedEventArgs(uri.AbsoluteUri));
-                Print();
+                if (print)
+                    Print();
             }));
         }
 
@@ -214,7 +215,10 @@ namespace Mono.WebKit
         public void Go(int index) { }
         public void Go(int index, bool relative) { }
         public void Home() { }
-        public void Reload() => Open(document.Url, null);
+        // Mono's WebBrowser reloads from Control.Refresh, which the toolkit also calls to repaint (as
+        // when the form is enabled again); this engine draws nothing, so it loads the page again as
+        // it stands, without printing it.
+        public void Reload() => Open(document.Url, document.DocumentElement.OuterHTML, false);
         public void Reload(ReloadOption option) => Reload();
         public void Stop() { }
         public bool CanGoBack => false;

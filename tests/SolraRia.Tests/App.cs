@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -7,6 +8,7 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using SolraRia.Forms;
 using Xunit;
 
 namespace SolraRia.Tests
@@ -64,6 +66,41 @@ namespace SolraRia.Tests
             ui.IsBackground = true;
             ui.Start();
             Until(() => Main != null && Main.IsHandleCreated && Ui(() => Browser(Main).Document?.GetElementById("count") != null));
+            SetProxy(Proxy);
+        }
+
+        /// <summary>Saves the proxy list through the Setting window, as a person does.</summary>
+        public void SetProxy(string list)
+        {
+            Call(Main.Setting);
+            Setting setting = Window<Setting>();
+            Ui(() =>
+            {
+                setting.Controls["proxylist"].Text = list;
+                ((Button)setting.Controls["save"]).PerformClick();
+            });
+        }
+
+        /// <summary>Runs a search as the page calls it and waits for it to end.</summary>
+        public void Search(string seeds, string codes)
+        {
+            Globals.Wait = null;
+            Call(() => Main.GetKeyword(seeds, codes));
+            Until(() => Globals.Wait != null && Globals.Wait.IsDisposed && Ui(() => Main.Enabled), 300);
+        }
+
+        /// <summary>The cells of the result table's header, then of its rows, as the page shows them.</summary>
+        public List<string> Headers() => Cells("//th").Select(c => c[0]).ToList();
+
+        public List<string[]> Rows() => Cells("//tr");
+
+        List<string[]> Cells(string xpath)
+        {
+            var html = new HtmlAgilityPack.HtmlDocument();
+            html.LoadHtml(Element("keywords"));
+            return (html.DocumentNode.SelectNodes(xpath) ?? Enumerable.Empty<HtmlAgilityPack.HtmlNode>())
+                .Select(n => (n.Name == "tr" ? n.SelectNodes("td").ToArray() : new[] { n })
+                    .Select(c => HtmlAgilityPack.HtmlEntity.DeEntitize(c.InnerText).Trim()).ToArray()).ToList();
         }
 
         /// <summary>Requests the stand-in has answered so far.</summary>
@@ -113,6 +150,26 @@ namespace SolraRia.Tests
             Until(() => box.IsDisposed || !Ui(() => box.Visible));
             return text;
         }
+
+        /// <summary>
+        /// Answers the open save dialog as a person would: types the file name and presses Save, or
+        /// presses Cancel where path is null.
+        /// </summary>
+        public void Save(string path)
+        {
+            Form dialog = Window<Form>(f => f.Text == "Export keyword List");
+            dialog.Invoke((Action)(() =>
+            {
+                List<Control> controls = All(dialog).ToList();
+                if (path != null)
+                    controls.OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+                controls.OfType<Button>().Single(b => b.Text.Replace("&", "") == (path == null ? "Cancel" : "Save")).PerformClick();
+            }));
+            Until(() => dialog.IsDisposed || !Ui(() => dialog.Visible));
+        }
+
+        static IEnumerable<Control> All(Control parent) =>
+            parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
 
         public void Dispose()
         {

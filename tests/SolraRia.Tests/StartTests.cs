@@ -16,23 +16,18 @@ namespace SolraRia.Tests
         }
 
         [Fact]
-        public void StartShowsMainPage()
+        public void AboutThenDeshbordShowsResultsAgain()
         {
-            Assert.Equal("SolraRia PRO", app.Ui(() => app.Main.Text));
-            Assert.EndsWith("/Html/Main.html", app.Ui(() => App.Browser(app.Main).Url.AbsolutePath));
-            Assert.Equal("Total:0", app.Element("count"));
-            Assert.NotNull(app.Ui(() => App.Browser(app.Main).Document.GetElementById("keywords")));
-        }
-
-        [Fact]
-        public void AboutThenDeshbordReturnsToMainPage()
-        {
+            app.Search("mat", "googleau");
+            string count = app.Element("count");
+            var rows = app.Rows();
             app.Call(app.Main.About);
             App.Until(() => app.Ui(() => App.Browser(app.Main).Document?.Url.AbsolutePath.EndsWith("/about.html") == true));
             Assert.Null(app.Ui(() => App.Browser(app.Main).Document.GetElementById("keywords")));
             app.Call(app.Main.Deshbord);
             App.Until(() => app.Ui(() => App.Browser(app.Main).Document?.GetElementById("keywords") != null));
-            Assert.Equal("Total:0", app.Element("count"));
+            Assert.Equal(count, app.Element("count"));
+            Assert.Equal(rows, app.Rows());
         }
 
         [Fact]
