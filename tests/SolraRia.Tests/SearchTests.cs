@@ -116,7 +116,7 @@ namespace SolraRia.Tests
             }
             int requests = app.Requests;
             Assert.All(app.Main.GetGoogleKeyword("yoga", "us"), s => Assert.StartsWith("yoga ", s));
-            Assert.Equal(requests + 1, app.Requests);
+            App.Until(() => app.Requests == requests + 1);
         }
 
         [Fact]
