@@ -1691,7 +1691,7 @@ namespace SolraRia
         }
 
         /// <summary>
-        /// Lists entries of _finalcol, the search results, whose names start with the given text, using the
+        /// Lists search results (_finalcol) whose names start with the given text, using the
         /// culture-sensitive, case-sensitive StartsWith overload. Each row has fixed cells for the
         /// Amazon UK, eBay US, Bing US, Walmart and Google US ranks, with the typed text in the
         /// second column. The rows are rendered into the base template, its {websites} placeholder
