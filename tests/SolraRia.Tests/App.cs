@@ -36,10 +36,7 @@ namespace SolraRia.Tests
             Environment.SetEnvironmentVariable("PATH", Path.Combine(Root, "stubs", "browser") + ":" + Environment.GetEnvironmentVariable("PATH"));
             Environment.SetEnvironmentVariable("SOLRARIA_BROWSER_LOG", Path.Combine(Home, "browser.log"));
 
-            var free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
+            int port = FreePort();
             Proxy = "127.0.0.1:" + port;
             var listening = new ManualResetEventSlim();
             server = Process.Start(new ProcessStartInfo("dotnet",
@@ -175,6 +172,16 @@ namespace SolraRia.Tests
         {
             try { server.Kill(); } catch (InvalidOperationException) { }
             Directory.Delete(Home, true);
+        }
+
+        /// <summary>A loopback port nothing listens on now.</summary>
+        public static int FreePort()
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            return port;
         }
 
         static string FindRoot()

@@ -2,8 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using Xunit;
 
@@ -23,10 +21,7 @@ namespace SolraRia.Tests
 
         public Child()
         {
-            var free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
+            int port = App.FreePort();
             var start = new ProcessStartInfo("bash", $"\"{Path.Combine(App.Root, "stubs", "start")}\"")
             { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true };
             start.EnvironmentVariables["SUGGEST_PORT"] = port.ToString();
