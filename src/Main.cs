@@ -2363,9 +2363,10 @@ namespace SolraRia
         #region coman
 
         /// <summary>
-        /// Opens a link in the system's default handler, but only when it parses as an absolute
-        /// http or https URI. Anything else, including relative paths and other schemes, is ignored
-        /// without a message.
+        /// Opens a link in the system's default handler (through xdg-open on Unix, where Mono's
+        /// shell-execute of an address fails), but only when it parses as an absolute http or https
+        /// URI. Anything else, including relative paths and other schemes, is ignored without a
+        /// message.
         /// </summary>
         public void ShowLink(string link)
         {
@@ -2373,7 +2374,10 @@ namespace SolraRia
             if (Uri.TryCreate(link, UriKind.Absolute, out uri) &&
                 (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps))
             {
-                Process.Start(uri.AbsoluteUri);
+                if (Environment.OSVersion.Platform == PlatformID.Unix)
+                    Process.Start("xdg-open", uri.AbsoluteUri);
+                else
+                    Process.Start(uri.AbsoluteUri);
             }
         }
 
