@@ -67,12 +67,13 @@ namespace Mono.WebKit
 
         /// <summary>
         /// Loads a page later on the UI thread, as a real engine does: from the file the address
-        /// names, or from html where that is given.
+        /// names, or from html where that is given. A reload is done before this returns, keeps
+        /// the page's place among the loaded pages and prints nothing.
         /// </summary>
-        internal void Open(string url, string html, bool print = true)
+        internal void Open(string url, string html, bool reload = false)
         {
             Uri uri = Path.IsPathRooted(url) ? new Uri(Path.GetFullPath(url)) : new Uri(url);
-            control.BeginInvoke((MethodInvoker)(() =>
+            MethodInvoker load = () =>
             {
                 var started = new LoadStartedEventArgs(uri.AbsoluteUri, "");
                 LoadStarted?.Invoke(this, started);
@@ -81,15 +82,22 @@ namespace Mono.WebKit
                 document = new Document(this, uri.AbsoluteUri, html ?? File.ReadAllText(uri.LocalPath));
                 LoadCommited?.Invoke(this, new LoadCommitedEventArgs(uri.AbsoluteUri));
                 ProgressChanged?.Invoke(this, new Mono.WebBrowser.ProgressChangedEventArgs(1, 1));
-                lock (pages)
+                if (!reload)
                 {
-                    pages.Remove(this);
-                    pages.Add(this);
+                    lock (pages)
+                    {
+                        pages.Remove(this);
+                        pages.Add(this);
+                    }
                 }
                 LoadFinished?.Invoke(this, new LoadFinishedEventArgs(uri.AbsoluteUri));
-                if (print)
+                if (!reload)
                     Print();
-            }));
+            };
+            if (reload)
+                load();
+            else
+                control.BeginInvoke(load);
         }
 
         void Print()
@@ -216,9 +224,9 @@ namespace Mono.WebKit
         public void Go(int index, bool relative) { }
         public void Home() { }
         // Mono's WebBrowser reloads from Control.Refresh, which the toolkit also calls to repaint (as
-        // when the form is enabled again); this engine draws nothing, so it loads the page again as
-        // it stands, without printing it.
-        public void Reload() => Open(document.Url, document.DocumentElement.OuterHTML, false);
+        // when the form is enabled again after a dialog, whose caller then reads the Document); this
+        // engine draws nothing, so it loads the page again as it stands, at once.
+        public void Reload() => Open(document.Url, document.DocumentElement.OuterHTML, true);
         public void Reload(ReloadOption option) => Reload();
         public void Stop() { }
         public bool CanGoBack => false;

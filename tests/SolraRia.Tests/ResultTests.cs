@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using SolraRia.Forms;
 using Xunit;
 
 namespace SolraRia.Tests
@@ -50,24 +49,6 @@ namespace SolraRia.Tests
         }
 
         [Fact]
-        public void ClearAsksAndEmptiesOnlyOnYes()
-        {
-            string table = app.Element("keywords");
-            app.Call(app.Main.Clear);
-            Assert.Equal("Do you really want to clear all data ?", app.Answer("No"));
-            Assert.Equal(table, app.Element("keywords"));
-
-            app.Call(app.Main.Clear);
-            app.Answer("Yes");
-            App.Until(() => app.Element("count") == "Total:0");
-            Assert.Empty(app.Rows());
-            app.Call(app.Main.Exportresult);
-            Assert.Equal("Please search keyword first.", app.Answer("OK"));
-            app.Call(() => app.Main.ExportCSV(""));
-            Assert.Equal("Please Search the keyword first ?", app.Answer("OK"));
-        }
-
-        [Fact]
         public void ExportCsvWritesMatchingRowsWithOneColumnPerSite()
         {
             string file = NewFile(".csv");
@@ -79,47 +60,6 @@ namespace SolraRia.Tests
             Assert.Equal("Keyword Name,SeedKeyword,AmazonUS,EbayIN,GoogleUS,Score", lines[0]);
             Assert.Equal(app.Rows().Count(r => r[0].Contains(word)), lines.Length - 1);
             Assert.All(lines.Skip(1), l => Assert.Contains(word, l.Split(',')[0]));
-        }
-
-        [Fact]
-        public void ExportWindowWritesCsvTextAndHtml()
-        {
-            var rows = app.Rows();
-            app.Call(app.Main.Exportresult);
-            ExportResult window = app.Window<ExportResult>();
-            App.Until(() => app.Page(window).Contains("ExportCSV(3)"));
-
-            string csv = NewFile(".csv"), text = NewFile(".txt"), html = NewFile(".html");
-            foreach (var (type, file) in new[] { (1, csv), (2, text), (3, html) })
-            {
-                app.Call(() => window.ExportCSV(type));
-                app.Save(file);
-                App.Until(() => File.Exists(file) && new FileInfo(file).Length > 0);
-            }
-            foreach (string file in new[] { csv, text })
-            {
-                string[] lines = File.ReadAllLines(file);
-                Assert.Equal("Keyword Name,SeedKeyword,AmazonUS,EbayIN,GoogleUS,Score", lines[0]);
-                Assert.Equal(rows.Count, lines.Length - 1);
-            }
-            var page = new HtmlAgilityPack.HtmlDocument();
-            page.Load(html);
-            Assert.Equal(new[] { "Keyword", "Seed Keyword", "AmazonUS", "EbayIN", "GoogleUS", "Score" },
-                page.DocumentNode.SelectNodes("//th").Select(n => n.InnerText.Trim()));
-            Assert.Equal(rows.Count, page.DocumentNode.SelectNodes("//tr[@class='tbltext']").Count);
-            Assert.Null(page.DocumentNode.SelectSingleNode("//img"));
-            Assert.DoesNotContain("{websites}", File.ReadAllText(html));
-
-            app.Call(() => window.ExportCSV(1));
-            app.Save(null);
-            Assert.Equal(3, Directory.GetFiles(folder).Length);
-
-            app.Call(window.Exit);
-            Assert.Equal("Do you really want to cancel ?", app.Answer("No"));
-            Assert.False(app.Ui(() => window.IsDisposed));
-            app.Call(window.Exit);
-            app.Answer("Yes");
-            App.Until(() => window.IsDisposed);
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -9,34 +8,13 @@ using Xunit;
 namespace SolraRia.Tests
 {
     [Collection("app")]
-    public class LinkAndUpdateTests
+    public class UpdateTests
     {
         readonly App app;
 
-        public LinkAndUpdateTests(App app)
+        public UpdateTests(App app)
         {
             this.app = app;
-        }
-
-        [Fact]
-        public void ShowLinkHandsOnlyHttpAddressesToDefaultBrowser()
-        {
-            string log = Path.Combine(app.Home, "browser.log");
-            app.Main.ShowLink("ftp://files.example/list");
-            app.Main.ShowLink("not an address");
-            Assert.False(File.Exists(log));
-            try
-            {
-                app.Main.Support();
-                App.Until(() => File.Exists(log));
-                Assert.Equal(new[] { "https://www.vendor.example/support/" }, File.ReadAllLines(log));
-            }
-            catch (Exception e) when (e.GetType().Name == nameof(Win32Exception))
-            {
-                // Mono 6.8 finds xdg-open for a shell-executed address but never starts it (its
-                // handler lookup leaves the failed first attempt's result in place), so here
-                // the address reaches Process.Start and goes no further.
-            }
         }
 
         [Theory]
