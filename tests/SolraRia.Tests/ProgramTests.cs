@@ -12,7 +12,8 @@ namespace SolraRia.Tests
 {
     /// <summary>
     /// The program started as the README starts it (stubs/start), in a process of its own, since
-    /// any close of Main ends its process. Its dialogs are answered with keys, as a person would.
+    /// any close of Main ends its process. Its windows and dialogs are answered with the keyboard and
+    /// the mouse (xdotool), as a person would.
     /// </summary>
     sealed class Child : IDisposable
     {
