@@ -204,7 +204,7 @@ namespace SolraRia
         /// codes. It checks the input, resets per-run state and awaits the private overload that
         /// fills _finalcol. It then renders rows, updates the total and closes the progress window.
         /// Because the method is async void, exceptions cannot reach the page; the catch blocks
-        /// write the message into the progress window instead.
+        /// write the message into the progress window, then re-enable the form and close that window.
         /// </summary>
         public async void GetKeyword(string keyword, string selected)
         {
@@ -310,15 +310,18 @@ namespace SolraRia
 
                 catch (System.OperationCanceledException ex)
                 {
-                    // Writes the exception message into the progress window's text.
+                    // Writes the exception message into the progress window's text, then re-enables
+                    // the main form and closes the progress window, as a finished run does.
                     Globals.Wait.Invoke((MethodInvoker)(() =>
                     {
                         Globals.Wait.progress.Text = "Operation cancelled" + ex.Message;
+                        this.Enabled = true;
+                        Globals.Wait.Close();
                     }));
                 }
                 catch (Exception ex)
                 {
-                    Globals.Wait.Invoke((MethodInvoker)(() => { Globals.Wait.progress.Text = "Operation cancelled" + ex.Message; }));
+                    Globals.Wait.Invoke((MethodInvoker)(() => { Globals.Wait.progress.Text = "Operation cancelled" + ex.Message; this.Enabled = true; Globals.Wait.Close(); }));
 
                 }
                 finally

@@ -71,7 +71,7 @@ namespace SolraRia.Forms
                 case ExportType.Text:
                     export.Title = "Export keyword List";
                     export.Filter = "Text File | *.txt";
-                    export.DefaultExt = "*.html";
+                    export.DefaultExt = "*.txt";
                     export.OverwritePrompt = true;
                     export.ShowDialog(this);
                     break;

@@ -40,9 +40,10 @@ namespace SolraRia.Forms
             GoogleChartBrowser1.ScriptErrorsSuppressed = true;
             GoogleChartBrowser1.ObjectForScripting = this;
 
-            // The keyword is inserted twice, both times inside JavaScript string literals, so
-            // escaping for that one context covers both places.
+            // The keyword is inserted twice, both times inside JavaScript string literals. In the
+            // explore query it is URL-encoded first, so &, #, + and = stay part of the term.
             string keyword = JsString(_Keyword);
+            string query = Uri.EscapeDataString(_Keyword ?? "");
             string html = @"<!DOCTYPE html>
 <html lang=""en"" xmlns=""http://www.w3.org/1999/xhtml"">
 <head>   
@@ -54,7 +55,7 @@ namespace SolraRia.Forms
 <body class=""bgcolor""><style>iframe{height:500px}</style>
     <script type=""text/javascript"" src=""https://ssl.gstatic.com/trends_nrtr/1386_RC02/embed_loader.js""></script>
     <script type=""text/javascript"">
-        trends.embed.renderExploreWidget(""TIMESERIES"", { ""comparisonItem"": [{ ""keyword"": """ + keyword + @""", ""geo"": """", ""time"": ""today 12-m"" }], ""category"": 0, ""property"": """" }, { ""exploreQuery"": ""q=" + keyword + @"&date=today 12-m"", ""guestPath"": ""https://trends.google.com:443/trends/embed/"" });
+        trends.embed.renderExploreWidget(""TIMESERIES"", { ""comparisonItem"": [{ ""keyword"": """ + keyword + @""", ""geo"": """", ""time"": ""today 12-m"" }], ""category"": 0, ""property"": """" }, { ""exploreQuery"": ""q=" + query + @"&date=today 12-m"", ""guestPath"": ""https://trends.google.com:443/trends/embed/"" });
     </script> 
 </body>
 </html>";
