@@ -122,7 +122,8 @@ namespace SolraRia.Tests
             if (!process.HasExited)
             {
                 Process.Start("pkill", "-KILL -P " + process.Id).WaitForExit();
-                process.Kill();
+                if (!process.WaitForExit(10000))
+                    process.Kill();
             }
             if (Directory.Exists(Home))
                 Directory.Delete(Home, true);
