@@ -33,8 +33,6 @@ namespace SolraRia.Tests
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Home, "config"));
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Home, "data"));
             Environment.SetEnvironmentVariable("MONO_BROWSER_ENGINE", "webkit");
-            Environment.SetEnvironmentVariable("PATH", Path.Combine(Root, "stubs", "browser") + ":" + Environment.GetEnvironmentVariable("PATH"));
-            Environment.SetEnvironmentVariable("SOLRARIA_BROWSER_LOG", Path.Combine(Home, "browser.log"));
 
             int port = FreePort();
             Proxy = "127.0.0.1:" + port;
