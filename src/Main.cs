@@ -10,7 +10,6 @@
  */
 using CsvHelper;
 using Functions;
-using Google.Apis.Customsearch.v1.Data;
 using HtmlAgilityPack;
 using SolraRia.Forms;
 using SolraRia;
@@ -240,7 +239,6 @@ namespace SolraRia
                 this.Enabled = false;
                 try
                 {
-                    Search mySearch = new Search();
                     // The list the overload returns is not used. The rows below are built from
                     // _finalcol, so partial results from a cancelled or failed run are rendered as
                     // well.
