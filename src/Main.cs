@@ -409,7 +409,6 @@ namespace SolraRia
                                         // terms for the next fetch.
                                         List<String> list = GetAmazonKeyword(kewrd, "uk");
 
-                                        int df = 1;
                                         foreach (var res in list)
                                         {
                                             // In this case the cancel check sits before each
@@ -464,7 +463,6 @@ namespace SolraRia
                                                 }
 
 
-                                                df++;
                                                 j++;
 
                                             }
@@ -487,7 +485,6 @@ namespace SolraRia
                                         _mainkeyword = kewrd;
                                         List<String> list = GetAmazonKeyword(kewrd, "us");
 
-                                        int df = 1;
                                         foreach (var res in list)
                                         {
                                             int j = 1;
@@ -519,7 +516,6 @@ namespace SolraRia
                                                 }
 
 
-                                                df++;
                                                 j++;
 
                                             }
@@ -544,7 +540,6 @@ namespace SolraRia
                                         _mainkeyword = kewrd;
                                         List<String> list = GetAmazonKeyword(kewrd, "au");
 
-                                        int df = 1;
                                         foreach (var res in list)
                                         {
                                             int j = 1;
@@ -576,7 +571,6 @@ namespace SolraRia
                                                 }
 
 
-                                                df++;
                                                 j++;
 
                                             }
@@ -602,7 +596,6 @@ namespace SolraRia
                                         _mainkeyword = kewrd;
                                         List<String> list = GetAmazonKeyword(kewrd, "in");
 
-                                        int df = 1;
                                         foreach (var res in list)
                                         {
                                             int j = 1;
@@ -634,7 +627,6 @@ namespace SolraRia
                                                 }
 
 
-                                                df++;
                                                 j++;
 
                                             }
@@ -664,7 +656,6 @@ namespace SolraRia
                                         // no entries for this seed.
                                         List<String> list = GetBingKeyword(kewrd, "us");
 
-                                        int df = 1;
                                         foreach (var res in list)
                                         {
                                             int j = 1;
@@ -696,7 +687,6 @@ namespace SolraRia
                                                 }
 
 
-                                                df++;
                                                 j++;
 
                                             }
@@ -721,7 +711,6 @@ namespace SolraRia
                                         _mainkeyword = kewrd;
                                         List<String> list = GetBingKeyword(kewrd, "au");
 
-                                        int df = 1;
                                         foreach (var res in list)
                                         {
                                             int j = 1;
@@ -754,7 +743,6 @@ namespace SolraRia
                                                 }
 
 
-                                                df++;
                                                 j++;
 
                                             }
@@ -779,7 +767,6 @@ namespace SolraRia
                                         _mainkeyword = kewrd;
                                         List<String> list = GetBingKeyword(kewrd, "in");
 
-                                        int df = 1;
                                         foreach (var res in list)
                                         {
                                             int j = 1;
@@ -811,7 +798,6 @@ namespace SolraRia
                                                 }
 
 
-                                                df++;
                                                 j++;
 
                                             }
@@ -838,7 +824,6 @@ namespace SolraRia
                                         _mainkeyword = kewrd;
                                         List<String> list = GetGoogleKeyword(kewrd, "us");
 
-                                        int df = 1;
                                         foreach (var res in list)
                                         {
                                             int j = 1;
@@ -870,7 +855,6 @@ namespace SolraRia
                                                 }
 
 
-                                                df++;
                                                 j++;
 
                                             }
@@ -895,7 +879,6 @@ namespace SolraRia
                                         _mainkeyword = kewrd;
                                         List<String> list = GetGoogleKeyword(kewrd, "uk");
 
-                                        int df = 1;
                                         foreach (var res in list)
                                         {
                                             int j = 1;
@@ -927,7 +910,6 @@ namespace SolraRia
                                                 }
 
 
-                                                df++;
                                                 j++;
 
                                             }
@@ -952,7 +934,6 @@ namespace SolraRia
                                         _mainkeyword = kewrd;
                                         List<String> list = GetGoogleKeyword(kewrd, "au");
 
-                                        int df = 1;
                                         foreach (var res in list)
                                         {
                                             int j = 1;
@@ -984,7 +965,6 @@ namespace SolraRia
                                                 }
 
 
-                                                df++;
                                                 j++;
 
                                             }
@@ -1009,7 +989,6 @@ namespace SolraRia
                                         _mainkeyword = kewrd;
                                         List<String> list = GetGoogleKeyword(kewrd, "in");
 
-                                        int df = 1;
                                         foreach (var res in list)
                                         {
                                             int j = 1;
@@ -1041,7 +1020,6 @@ namespace SolraRia
                                                 }
 
 
-                                                df++;
                                                 j++;
 
                                             }
@@ -1068,7 +1046,6 @@ namespace SolraRia
                                         _mainkeyword = kewrd;
                                         List<String> list = GetWalmartKeyword(kewrd);
 
-                                        int df = 1;
                                         foreach (var res in list)
                                         {
                                             int j = 1;
@@ -1100,7 +1077,6 @@ namespace SolraRia
                                                 }
 
 
-                                                df++;
                                                 j++;
 
                                             }
@@ -1126,7 +1102,6 @@ namespace SolraRia
                                         _mainkeyword = kewrd;
                                         List<String> list = GetEbayKeyword(kewrd, "us");
 
-                                        int df = 1;
                                         foreach (var res in list)
                                         {
                                             int j = 1;
@@ -1158,7 +1133,6 @@ namespace SolraRia
                                                 }
 
 
-                                                df++;
                                                 j++;
 
                                             }
@@ -1183,7 +1157,6 @@ namespace SolraRia
                                         _mainkeyword = kewrd;
                                         List<String> list = GetEbayKeyword(kewrd, "uk");
 
-                                        int df = 1;
                                         foreach (var res in list)
                                         {
                                             int j = 1;
@@ -1215,7 +1188,6 @@ namespace SolraRia
                                                 }
 
 
-                                                df++;
                                                 j++;
 
                                             }
@@ -1240,7 +1212,6 @@ namespace SolraRia
                                         _mainkeyword = kewrd;
                                         List<String> list = GetEbayKeyword(kewrd, "au");
 
-                                        int df = 1;
                                         foreach (var res in list)
                                         {
                                             int j = 1;
@@ -1272,7 +1243,6 @@ namespace SolraRia
                                                 }
 
 
-                                                df++;
                                                 j++;
 
                                             }
@@ -1297,7 +1267,6 @@ namespace SolraRia
                                         _mainkeyword = kewrd;
                                         List<String> list = GetEbayKeyword(kewrd, "in");
 
-                                        int df = 1;
                                         foreach (var res in list)
                                         {
                                             int j = 1;
@@ -1330,7 +1299,6 @@ namespace SolraRia
                                                 }
 
 
-                                                df++;
                                                 j++;
 
                                             }
