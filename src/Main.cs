@@ -389,9 +389,9 @@ namespace SolraRia
                                     // the next site's header is inserted after it. Its links call
                                     // Sort with this site's enum name, "True" for the up arrow and
                                     // "False" for the down arrow.
-                                    string head = "<th class='w10'>  " + item.ToString() + " <a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + t.ToString() + "\");'> <img src='Images/arrowtop.png' class='arrowtop'/></a> <a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + f.ToString() + "\");'> <img src='Images/arrowbtm.png'class='arrowbtm'class='arrowbtm' /></a> </th>{websites}";
-                                    table = table.Replace("{websites}", head);
-                                    foreach (var kewrd in _keywordlist)
+                                    string headAmazonUK = "<th class='w10'>  " + item.ToString() + " <a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + t.ToString() + "\");'> <img src='Images/arrowtop.png' class='arrowtop'/></a> <a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + f.ToString() + "\");'> <img src='Images/arrowbtm.png'class='arrowbtm'class='arrowbtm' /></a> </th>{websites}";
+                                    table = table.Replace("{websites}", headAmazonUK);
+                                    foreach (var seed in _keywordlist)
                                     {
                                         // This check stops the remaining seeds for this site; the
                                         // outer loop then reaches the next site, which skips
@@ -404,10 +404,10 @@ namespace SolraRia
                                         // GetAmazonKeyword keeps only pieces containing this seed.
                                         // The second-level fetch is therefore filtered by the seed
                                         // too, not by the first-level term it expands.
-                                        _mainkeyword = kewrd;
+                                        _mainkeyword = seed;
                                         // First-level suggestions for the seed; they serve only as
                                         // terms for the next fetch.
-                                        List<String> list = GetAmazonKeyword(kewrd, "uk");
+                                        List<String> list = GetAmazonKeyword(seed, "uk");
 
                                         foreach (var res in list)
                                         {
@@ -434,7 +434,7 @@ namespace SolraRia
                                                 // within the bar's range.
                                                 Globals.Wait.Invoke((MethodInvoker)(() =>
                                                 {
-                                                    Globals.Wait.progress.Text = "Fetching Keywords from Amazon UK..\nKeyword: " + re + "\nSeed Keyword: " + kewrd;
+                                                    Globals.Wait.progress.Text = "Fetching Keywords from Amazon UK..\nKeyword: " + re + "\nSeed Keyword: " + seed;
                                                     Globals.Wait.progressBar.Maximum = subdata.Count;
                                                     Globals.Wait.progressBar.Value = j;
                                                 }));
@@ -458,7 +458,7 @@ namespace SolraRia
                                                     // this site's rank and the current seed.
                                                     keyword.KeywordName = re;
                                                     keyword.AmazonRankUK = GetRank(subdata.Count, j);
-                                                    keyword.SeedKeyword = kewrd;
+                                                    keyword.SeedKeyword = seed;
                                                     _finalcol.Add(keyword);
                                                 }
 
@@ -478,12 +478,12 @@ namespace SolraRia
                                     {
                                         break;
                                     }
-                                    string headb = "<th class='w10'><div>" + item.ToString() + "<a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + t.ToString() + "\");'> <img src='Images/arrowtop.png' class='arrowtop' /></a> <a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + f.ToString() + "\");'> <img src='Images/arrowbtm.png'class='arrowbtm' /></a></div></th>{websites}";
-                                    table = table.Replace("{websites}", headb);
-                                    foreach (var kewrd in _keywordlist)
+                                    string headAmazonUS = "<th class='w10'><div>" + item.ToString() + "<a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + t.ToString() + "\");'> <img src='Images/arrowtop.png' class='arrowtop' /></a> <a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + f.ToString() + "\");'> <img src='Images/arrowbtm.png'class='arrowbtm' /></a></div></th>{websites}";
+                                    table = table.Replace("{websites}", headAmazonUS);
+                                    foreach (var seed in _keywordlist)
                                     {
-                                        _mainkeyword = kewrd;
-                                        List<String> list = GetAmazonKeyword(kewrd, "us");
+                                        _mainkeyword = seed;
+                                        List<String> list = GetAmazonKeyword(seed, "us");
 
                                         foreach (var res in list)
                                         {
@@ -497,7 +497,7 @@ namespace SolraRia
                                                 }
                                                 Globals.Wait.Invoke((MethodInvoker)(() =>
                                                 {
-                                                    Globals.Wait.progress.Text = "Fetching Keywords from Amazon US..\nKeyword: " + re + "\nSeed Keyword: " + kewrd;
+                                                    Globals.Wait.progress.Text = "Fetching Keywords from Amazon US..\nKeyword: " + re + "\nSeed Keyword: " + seed;
                                                     Globals.Wait.progressBar.Maximum = subdata.Count;
                                                     Globals.Wait.progressBar.Value = j;
                                                 }));
@@ -511,7 +511,7 @@ namespace SolraRia
                                                 {
                                                     keyword.KeywordName = re;
                                                     keyword.AmazonRankUS = GetRank(subdata.Count, j);
-                                                    keyword.SeedKeyword = kewrd;
+                                                    keyword.SeedKeyword = seed;
                                                     _finalcol.Add(keyword);
                                                 }
 
@@ -529,16 +529,16 @@ namespace SolraRia
                                     {
                                         break;
                                     }
-                                    string headc = "<th class='w10'><div>" + item.ToString() + "<a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + t.ToString() + "\");'> <img src='Images/arrowtop.png' class='arrowtop' /></a> <a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + f.ToString() + "\");'> <img src='Images/arrowbtm.png'class='arrowbtm' /></a></div></th>{websites}";
-                                    table = table.Replace("{websites}", headc);
-                                    foreach (var kewrd in _keywordlist)
+                                    string headAmazonAU = "<th class='w10'><div>" + item.ToString() + "<a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + t.ToString() + "\");'> <img src='Images/arrowtop.png' class='arrowtop' /></a> <a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + f.ToString() + "\");'> <img src='Images/arrowbtm.png'class='arrowbtm' /></a></div></th>{websites}";
+                                    table = table.Replace("{websites}", headAmazonAU);
+                                    foreach (var seed in _keywordlist)
                                     {
                                         if (Globals.cancelled)
                                         {
                                             break;
                                         }
-                                        _mainkeyword = kewrd;
-                                        List<String> list = GetAmazonKeyword(kewrd, "au");
+                                        _mainkeyword = seed;
+                                        List<String> list = GetAmazonKeyword(seed, "au");
 
                                         foreach (var res in list)
                                         {
@@ -552,7 +552,7 @@ namespace SolraRia
                                                 }
                                                 Globals.Wait.Invoke((MethodInvoker)(() =>
                                                 {
-                                                    Globals.Wait.progress.Text = "Fetching Keywords from Amazon AU..\nKeyword: " + re + "\nSeed Keyword: " + kewrd;
+                                                    Globals.Wait.progress.Text = "Fetching Keywords from Amazon AU..\nKeyword: " + re + "\nSeed Keyword: " + seed;
                                                     Globals.Wait.progressBar.Maximum = subdata.Count;
                                                     Globals.Wait.progressBar.Value = j;
                                                 }));
@@ -566,7 +566,7 @@ namespace SolraRia
                                                 {
                                                     keyword.KeywordName = re;
                                                     keyword.AmazonRankAU = GetRank(subdata.Count, j);
-                                                    keyword.SeedKeyword = kewrd;
+                                                    keyword.SeedKeyword = seed;
                                                     _finalcol.Add(keyword);
                                                 }
 
@@ -585,16 +585,16 @@ namespace SolraRia
                                     {
                                         break;
                                     }
-                                    string headd = "<th class='w10'><div>" + item.ToString() + "<a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + t.ToString() + "\");'> <img src='Images/arrowtop.png' class='arrowtop' /></a> <a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + f.ToString() + "\");'> <img src='Images/arrowbtm.png'class='arrowbtm' /></a></div></th>{websites}";
-                                    table = table.Replace("{websites}", headd);
-                                    foreach (var kewrd in _keywordlist)
+                                    string headAmazonIN = "<th class='w10'><div>" + item.ToString() + "<a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + t.ToString() + "\");'> <img src='Images/arrowtop.png' class='arrowtop' /></a> <a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + f.ToString() + "\");'> <img src='Images/arrowbtm.png'class='arrowbtm' /></a></div></th>{websites}";
+                                    table = table.Replace("{websites}", headAmazonIN);
+                                    foreach (var seed in _keywordlist)
                                     {
                                         if (Globals.cancelled)
                                         {
                                             break;
                                         }
-                                        _mainkeyword = kewrd;
-                                        List<String> list = GetAmazonKeyword(kewrd, "in");
+                                        _mainkeyword = seed;
+                                        List<String> list = GetAmazonKeyword(seed, "in");
 
                                         foreach (var res in list)
                                         {
@@ -608,7 +608,7 @@ namespace SolraRia
                                                 }
                                                 Globals.Wait.Invoke((MethodInvoker)(() =>
                                                 {
-                                                    Globals.Wait.progress.Text = "Fetching Keywords from Amazon IN..\nKeyword: " + re + "\nSeed Keyword: " + kewrd;
+                                                    Globals.Wait.progress.Text = "Fetching Keywords from Amazon IN..\nKeyword: " + re + "\nSeed Keyword: " + seed;
                                                     Globals.Wait.progressBar.Maximum = subdata.Count;
                                                     Globals.Wait.progressBar.Value = j;
                                                 }));
@@ -622,7 +622,7 @@ namespace SolraRia
                                                 {
                                                     keyword.KeywordName = re;
                                                     keyword.AmazonRankIN = GetRank(subdata.Count, j);
-                                                    keyword.SeedKeyword = kewrd;
+                                                    keyword.SeedKeyword = seed;
                                                     _finalcol.Add(keyword);
                                                 }
 
@@ -643,18 +643,18 @@ namespace SolraRia
                                     {
                                         break;
                                     }
-                                    string headd1 = "<th class='w10'><div>" + item.ToString() + "<a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + t.ToString() + "\");'> <img src='Images/arrowtop.png' class='arrowtop' /></a> <a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + f.ToString() + "\");'> <img src='Images/arrowbtm.png'class='arrowbtm' /></a></div></th>{websites}";
-                                    table = table.Replace("{websites}", headd1);
-                                    foreach (var kewrd in _keywordlist)
+                                    string headBingUS = "<th class='w10'><div>" + item.ToString() + "<a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + t.ToString() + "\");'> <img src='Images/arrowtop.png' class='arrowtop' /></a> <a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + f.ToString() + "\");'> <img src='Images/arrowbtm.png'class='arrowbtm' /></a></div></th>{websites}";
+                                    table = table.Replace("{websites}", headBingUS);
+                                    foreach (var seed in _keywordlist)
                                     {
                                         if (Globals.cancelled)
                                         {
                                             break;
                                         }
-                                        _mainkeyword = kewrd;
+                                        _mainkeyword = seed;
                                         // An empty list from a failed Bing fetch simply produces
                                         // no entries for this seed.
-                                        List<String> list = GetBingKeyword(kewrd, "us");
+                                        List<String> list = GetBingKeyword(seed, "us");
 
                                         foreach (var res in list)
                                         {
@@ -668,7 +668,7 @@ namespace SolraRia
                                                 }
                                                 Globals.Wait.Invoke((MethodInvoker)(() =>
                                                 {
-                                                    Globals.Wait.progress.Text = "Fetching Keywords from Bing US..\nKeyword: " + re + "\nSeed Keyword: " + kewrd;
+                                                    Globals.Wait.progress.Text = "Fetching Keywords from Bing US..\nKeyword: " + re + "\nSeed Keyword: " + seed;
                                                     Globals.Wait.progressBar.Maximum = subdata.Count;
                                                     Globals.Wait.progressBar.Value = j;
                                                 }));
@@ -682,7 +682,7 @@ namespace SolraRia
                                                 {
                                                     keyword.KeywordName = re;
                                                     keyword.BingRankUS = GetRank(subdata.Count, j);
-                                                    keyword.SeedKeyword = kewrd;
+                                                    keyword.SeedKeyword = seed;
                                                     _finalcol.Add(keyword);
                                                 }
 
@@ -700,16 +700,16 @@ namespace SolraRia
                                     {
                                         break;
                                     }
-                                    string headd2 = "<th class='w10'><div>" + item.ToString() + "<a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + t.ToString() + "\");'> <img src='Images/arrowtop.png' class='arrowtop' /></a> <a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + f.ToString() + "\");'> <img src='Images/arrowbtm.png'class='arrowbtm' /></a></div></th>{websites}";
-                                    table = table.Replace("{websites}", headd2);
-                                    foreach (var kewrd in _keywordlist)
+                                    string headBingAU = "<th class='w10'><div>" + item.ToString() + "<a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + t.ToString() + "\");'> <img src='Images/arrowtop.png' class='arrowtop' /></a> <a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + f.ToString() + "\");'> <img src='Images/arrowbtm.png'class='arrowbtm' /></a></div></th>{websites}";
+                                    table = table.Replace("{websites}", headBingAU);
+                                    foreach (var seed in _keywordlist)
                                     {
                                         if (Globals.cancelled)
                                         {
                                             break;
                                         }
-                                        _mainkeyword = kewrd;
-                                        List<String> list = GetBingKeyword(kewrd, "au");
+                                        _mainkeyword = seed;
+                                        List<String> list = GetBingKeyword(seed, "au");
 
                                         foreach (var res in list)
                                         {
@@ -723,7 +723,7 @@ namespace SolraRia
                                                 }
                                                 Globals.Wait.Invoke((MethodInvoker)(() =>
                                                 {
-                                                    Globals.Wait.progress.Text = "Fetching Keywords from Bing AU..\nKeyword: " + re + "\nSeed Keyword: " + kewrd;
+                                                    Globals.Wait.progress.Text = "Fetching Keywords from Bing AU..\nKeyword: " + re + "\nSeed Keyword: " + seed;
                                                     Globals.Wait.progressBar.Maximum = subdata.Count;
                                                     Globals.Wait.progressBar.Value = j;
                                                 }));
@@ -738,7 +738,7 @@ namespace SolraRia
                                                 {
                                                     keyword.KeywordName = re;
                                                     keyword.BingRankAU = GetRank(subdata.Count, j);
-                                                    keyword.SeedKeyword = kewrd;
+                                                    keyword.SeedKeyword = seed;
                                                     _finalcol.Add(keyword);
                                                 }
 
@@ -756,16 +756,16 @@ namespace SolraRia
                                     {
                                         break;
                                     }
-                                    string headd3 = "<th class='w10'><div>" + item.ToString() + "<a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + t.ToString() + "\");'> <img src='Images/arrowtop.png' class='arrowtop' /></a> <a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + f.ToString() + "\");'> <img src='Images/arrowbtm.png'class='arrowbtm' /></a></div></th>{websites}";
-                                    table = table.Replace("{websites}", headd3);
-                                    foreach (var kewrd in _keywordlist)
+                                    string headBingIN = "<th class='w10'><div>" + item.ToString() + "<a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + t.ToString() + "\");'> <img src='Images/arrowtop.png' class='arrowtop' /></a> <a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + f.ToString() + "\");'> <img src='Images/arrowbtm.png'class='arrowbtm' /></a></div></th>{websites}";
+                                    table = table.Replace("{websites}", headBingIN);
+                                    foreach (var seed in _keywordlist)
                                     {
                                         if (Globals.cancelled)
                                         {
                                             break;
                                         }
-                                        _mainkeyword = kewrd;
-                                        List<String> list = GetBingKeyword(kewrd, "in");
+                                        _mainkeyword = seed;
+                                        List<String> list = GetBingKeyword(seed, "in");
 
                                         foreach (var res in list)
                                         {
@@ -779,7 +779,7 @@ namespace SolraRia
                                                 }
                                                 Globals.Wait.Invoke((MethodInvoker)(() =>
                                                 {
-                                                    Globals.Wait.progress.Text = "Fetching Keywords from Bing IN..\nKeyword: " + re + "\nSeed Keyword: " + kewrd;
+                                                    Globals.Wait.progress.Text = "Fetching Keywords from Bing IN..\nKeyword: " + re + "\nSeed Keyword: " + seed;
                                                     Globals.Wait.progressBar.Maximum = subdata.Count;
                                                     Globals.Wait.progressBar.Value = j;
                                                 }));
@@ -793,7 +793,7 @@ namespace SolraRia
                                                 {
                                                     keyword.KeywordName = re;
                                                     keyword.BingRankIN = GetRank(subdata.Count, j);
-                                                    keyword.SeedKeyword = kewrd;
+                                                    keyword.SeedKeyword = seed;
                                                     _finalcol.Add(keyword);
                                                 }
 
@@ -813,16 +813,16 @@ namespace SolraRia
                                     {
                                         break;
                                     }
-                                    string headd4 = "<th class='w10'><div>" + item.ToString() + "<a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + t.ToString() + "\");'> <img src='Images/arrowtop.png' class='arrowtop' /></a> <a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + f.ToString() + "\");'> <img src='Images/arrowbtm.png'class='arrowbtm' /></a></div></th>{websites}";
-                                    table = table.Replace("{websites}", headd4);
-                                    foreach (var kewrd in _keywordlist)
+                                    string headGoogleUS = "<th class='w10'><div>" + item.ToString() + "<a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + t.ToString() + "\");'> <img src='Images/arrowtop.png' class='arrowtop' /></a> <a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + f.ToString() + "\");'> <img src='Images/arrowbtm.png'class='arrowbtm' /></a></div></th>{websites}";
+                                    table = table.Replace("{websites}", headGoogleUS);
+                                    foreach (var seed in _keywordlist)
                                     {
                                         if (Globals.cancelled)
                                         {
                                             break;
                                         }
-                                        _mainkeyword = kewrd;
-                                        List<String> list = GetGoogleKeyword(kewrd, "us");
+                                        _mainkeyword = seed;
+                                        List<String> list = GetGoogleKeyword(seed, "us");
 
                                         foreach (var res in list)
                                         {
@@ -836,7 +836,7 @@ namespace SolraRia
                                                 }
                                                 Globals.Wait.Invoke((MethodInvoker)(() =>
                                                 {
-                                                    Globals.Wait.progress.Text = "Fetching Keywords from Google US..\nKeyword: " + re + "\nSeed Keyword: " + kewrd;
+                                                    Globals.Wait.progress.Text = "Fetching Keywords from Google US..\nKeyword: " + re + "\nSeed Keyword: " + seed;
                                                     Globals.Wait.progressBar.Maximum = subdata.Count;
                                                     Globals.Wait.progressBar.Value = j;
                                                 }));
@@ -850,7 +850,7 @@ namespace SolraRia
                                                 {
                                                     keyword.KeywordName = re;
                                                     keyword.GoogleRankUS = GetRank(subdata.Count, j);
-                                                    keyword.SeedKeyword = kewrd;
+                                                    keyword.SeedKeyword = seed;
                                                     _finalcol.Add(keyword);
                                                 }
 
@@ -868,16 +868,16 @@ namespace SolraRia
                                     {
                                         break;
                                     }
-                                    string headd5 = "<th class='w10'><div>" + item.ToString() + "<a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + t.ToString() + "\");'> <img src='Images/arrowtop.png' class='arrowtop' /></a> <a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + f.ToString() + "\");'> <img src='Images/arrowbtm.png'class='arrowbtm' /></a></div></th>{websites}";
-                                    table = table.Replace("{websites}", headd5);
-                                    foreach (var kewrd in _keywordlist)
+                                    string headGoogleUK = "<th class='w10'><div>" + item.ToString() + "<a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + t.ToString() + "\");'> <img src='Images/arrowtop.png' class='arrowtop' /></a> <a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + f.ToString() + "\");'> <img src='Images/arrowbtm.png'class='arrowbtm' /></a></div></th>{websites}";
+                                    table = table.Replace("{websites}", headGoogleUK);
+                                    foreach (var seed in _keywordlist)
                                     {
                                         if (Globals.cancelled)
                                         {
                                             break;
                                         }
-                                        _mainkeyword = kewrd;
-                                        List<String> list = GetGoogleKeyword(kewrd, "uk");
+                                        _mainkeyword = seed;
+                                        List<String> list = GetGoogleKeyword(seed, "uk");
 
                                         foreach (var res in list)
                                         {
@@ -891,7 +891,7 @@ namespace SolraRia
                                                 }
                                                 Globals.Wait.Invoke((MethodInvoker)(() =>
                                                 {
-                                                    Globals.Wait.progress.Text = "Fetching Keywords from Google UK..\nKeyword: " + re + "\nSeed Keyword: " + kewrd;
+                                                    Globals.Wait.progress.Text = "Fetching Keywords from Google UK..\nKeyword: " + re + "\nSeed Keyword: " + seed;
                                                     Globals.Wait.progressBar.Maximum = subdata.Count;
                                                     Globals.Wait.progressBar.Value = j;
                                                 }));
@@ -905,7 +905,7 @@ namespace SolraRia
                                                 {
                                                     keyword.KeywordName = re;
                                                     keyword.GoogleRankUK = GetRank(subdata.Count, j);
-                                                    keyword.SeedKeyword = kewrd;
+                                                    keyword.SeedKeyword = seed;
                                                     _finalcol.Add(keyword);
                                                 }
 
@@ -923,16 +923,16 @@ namespace SolraRia
                                     {
                                         break;
                                     }
-                                    string headd6 = "<th class='w10'><div>" + item.ToString() + "<a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + t.ToString() + "\");'> <img src='Images/arrowtop.png' class='arrowtop' /></a> <a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + f.ToString() + "\");'> <img src='Images/arrowbtm.png'class='arrowbtm' /></a></div></th>{websites}";
-                                    table = table.Replace("{websites}", headd6);
-                                    foreach (var kewrd in _keywordlist)
+                                    string headGoogleAU = "<th class='w10'><div>" + item.ToString() + "<a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + t.ToString() + "\");'> <img src='Images/arrowtop.png' class='arrowtop' /></a> <a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + f.ToString() + "\");'> <img src='Images/arrowbtm.png'class='arrowbtm' /></a></div></th>{websites}";
+                                    table = table.Replace("{websites}", headGoogleAU);
+                                    foreach (var seed in _keywordlist)
                                     {
                                         if (Globals.cancelled)
                                         {
                                             break;
                                         }
-                                        _mainkeyword = kewrd;
-                                        List<String> list = GetGoogleKeyword(kewrd, "au");
+                                        _mainkeyword = seed;
+                                        List<String> list = GetGoogleKeyword(seed, "au");
 
                                         foreach (var res in list)
                                         {
@@ -946,7 +946,7 @@ namespace SolraRia
                                                 }
                                                 Globals.Wait.Invoke((MethodInvoker)(() =>
                                                 {
-                                                    Globals.Wait.progress.Text = "Fetching Keywords from Google AU..\nKeyword: " + re + "\nSeed Keyword: " + kewrd;
+                                                    Globals.Wait.progress.Text = "Fetching Keywords from Google AU..\nKeyword: " + re + "\nSeed Keyword: " + seed;
                                                     Globals.Wait.progressBar.Maximum = subdata.Count;
                                                     Globals.Wait.progressBar.Value = j;
                                                 }));
@@ -960,7 +960,7 @@ namespace SolraRia
                                                 {
                                                     keyword.KeywordName = re;
                                                     keyword.GoogleRankAU = GetRank(subdata.Count, j);
-                                                    keyword.SeedKeyword = kewrd;
+                                                    keyword.SeedKeyword = seed;
                                                     _finalcol.Add(keyword);
                                                 }
 
@@ -978,16 +978,16 @@ namespace SolraRia
                                     {
                                         break;
                                     }
-                                    string headd7 = "<th class='w10'><div>" + item.ToString() + "<a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + t.ToString() + "\");'> <img src='Images/arrowtop.png' class='arrowtop' /></a> <a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + f.ToString() + "\");'> <img src='Images/arrowbtm.png'class='arrowbtm' /></a></div></th>{websites}";
-                                    table = table.Replace("{websites}", headd7);
-                                    foreach (var kewrd in _keywordlist)
+                                    string headGoogleIN = "<th class='w10'><div>" + item.ToString() + "<a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + t.ToString() + "\");'> <img src='Images/arrowtop.png' class='arrowtop' /></a> <a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + f.ToString() + "\");'> <img src='Images/arrowbtm.png'class='arrowbtm' /></a></div></th>{websites}";
+                                    table = table.Replace("{websites}", headGoogleIN);
+                                    foreach (var seed in _keywordlist)
                                     {
                                         if (Globals.cancelled)
                                         {
                                             break;
                                         }
-                                        _mainkeyword = kewrd;
-                                        List<String> list = GetGoogleKeyword(kewrd, "in");
+                                        _mainkeyword = seed;
+                                        List<String> list = GetGoogleKeyword(seed, "in");
 
                                         foreach (var res in list)
                                         {
@@ -1001,7 +1001,7 @@ namespace SolraRia
                                                 }
                                                 Globals.Wait.Invoke((MethodInvoker)(() =>
                                                 {
-                                                    Globals.Wait.progress.Text = "Fetching Keywords from Google IN..\nKeyword: " + re + "\nSeed Keyword: " + kewrd;
+                                                    Globals.Wait.progress.Text = "Fetching Keywords from Google IN..\nKeyword: " + re + "\nSeed Keyword: " + seed;
                                                     Globals.Wait.progressBar.Maximum = subdata.Count;
                                                     Globals.Wait.progressBar.Value = j;
                                                 }));
@@ -1015,7 +1015,7 @@ namespace SolraRia
                                                 {
                                                     keyword.KeywordName = re;
                                                     keyword.GoogleRankIN = GetRank(subdata.Count, j);
-                                                    keyword.SeedKeyword = kewrd;
+                                                    keyword.SeedKeyword = seed;
                                                     _finalcol.Add(keyword);
                                                 }
 
@@ -1035,16 +1035,16 @@ namespace SolraRia
                                     {
                                         break;
                                     }
-                                    string headd8 = "<th class='w10'><div>" + item.ToString() + "<a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + t.ToString() + "\");'> <img src='Images/arrowtop.png' class='arrowtop' /></a> <a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + f.ToString() + "\");'> <img src='Images/arrowbtm.png'class='arrowbtm' /></a></div></th>{websites}";
-                                    table = table.Replace("{websites}", headd8);
-                                    foreach (var kewrd in _keywordlist)
+                                    string headWalmart = "<th class='w10'><div>" + item.ToString() + "<a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + t.ToString() + "\");'> <img src='Images/arrowtop.png' class='arrowtop' /></a> <a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + f.ToString() + "\");'> <img src='Images/arrowbtm.png'class='arrowbtm' /></a></div></th>{websites}";
+                                    table = table.Replace("{websites}", headWalmart);
+                                    foreach (var seed in _keywordlist)
                                     {
                                         if (Globals.cancelled)
                                         {
                                             break;
                                         }
-                                        _mainkeyword = kewrd;
-                                        List<String> list = GetWalmartKeyword(kewrd);
+                                        _mainkeyword = seed;
+                                        List<String> list = GetWalmartKeyword(seed);
 
                                         foreach (var res in list)
                                         {
@@ -1058,7 +1058,7 @@ namespace SolraRia
                                                 }
                                                 Globals.Wait.Invoke((MethodInvoker)(() =>
                                                 {
-                                                    Globals.Wait.progress.Text = "Fetching Keywords from Walmart..\nKeyword: " + re + "\nSeed Keyword: " + kewrd;
+                                                    Globals.Wait.progress.Text = "Fetching Keywords from Walmart..\nKeyword: " + re + "\nSeed Keyword: " + seed;
                                                     Globals.Wait.progressBar.Maximum = subdata.Count;
                                                     Globals.Wait.progressBar.Value = j;
                                                 }));
@@ -1072,7 +1072,7 @@ namespace SolraRia
                                                 {
                                                     keyword.KeywordName = re;
                                                     keyword.WalmartRank = GetRank(subdata.Count, j);
-                                                    keyword.SeedKeyword = kewrd;
+                                                    keyword.SeedKeyword = seed;
                                                     _finalcol.Add(keyword);
                                                 }
 
@@ -1091,16 +1091,16 @@ namespace SolraRia
                                     {
                                         break;
                                     }
-                                    string headd9 = "<th class='w10'><div>" + item.ToString() + "<a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + t.ToString() + "\");'> <img src='Images/arrowtop.png' class='arrowtop' /></a> <a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + f.ToString() + "\");'> <img src='Images/arrowbtm.png'class='arrowbtm' /></a></div></th>{websites}";
-                                    table = table.Replace("{websites}", headd9);
-                                    foreach (var kewrd in _keywordlist)
+                                    string headEbayUS = "<th class='w10'><div>" + item.ToString() + "<a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + t.ToString() + "\");'> <img src='Images/arrowtop.png' class='arrowtop' /></a> <a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + f.ToString() + "\");'> <img src='Images/arrowbtm.png'class='arrowbtm' /></a></div></th>{websites}";
+                                    table = table.Replace("{websites}", headEbayUS);
+                                    foreach (var seed in _keywordlist)
                                     {
                                         if (Globals.cancelled)
                                         {
                                             break;
                                         }
-                                        _mainkeyword = kewrd;
-                                        List<String> list = GetEbayKeyword(kewrd, "us");
+                                        _mainkeyword = seed;
+                                        List<String> list = GetEbayKeyword(seed, "us");
 
                                         foreach (var res in list)
                                         {
@@ -1114,7 +1114,7 @@ namespace SolraRia
                                                 }
                                                 Globals.Wait.Invoke((MethodInvoker)(() =>
                                                 {
-                                                    Globals.Wait.progress.Text = "Fetching Keywords from Ebay US..\nKeyword: " + re + "\nSeed Keyword: " + kewrd;
+                                                    Globals.Wait.progress.Text = "Fetching Keywords from Ebay US..\nKeyword: " + re + "\nSeed Keyword: " + seed;
                                                     Globals.Wait.progressBar.Maximum = subdata.Count;
                                                     Globals.Wait.progressBar.Value = j;
                                                 }));
@@ -1128,7 +1128,7 @@ namespace SolraRia
                                                 {
                                                     keyword.KeywordName = re;
                                                     keyword.EbayRankUS = GetRank(subdata.Count, j);
-                                                    keyword.SeedKeyword = kewrd;
+                                                    keyword.SeedKeyword = seed;
                                                     _finalcol.Add(keyword);
                                                 }
 
@@ -1146,16 +1146,16 @@ namespace SolraRia
                                     {
                                         break;
                                     }
-                                    string headd10 = "<th class='w10'><div>" + item.ToString() + "<a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + t.ToString() + "\");'> <img src='Images/arrowtop.png' class='arrowtop' /></a> <a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + f.ToString() + "\");'> <img src='Images/arrowbtm.png'class='arrowbtm' /></a></div></th>{websites}";
-                                    table = table.Replace("{websites}", headd10);
-                                    foreach (var kewrd in _keywordlist)
+                                    string headEbayUK = "<th class='w10'><div>" + item.ToString() + "<a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + t.ToString() + "\");'> <img src='Images/arrowtop.png' class='arrowtop' /></a> <a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + f.ToString() + "\");'> <img src='Images/arrowbtm.png'class='arrowbtm' /></a></div></th>{websites}";
+                                    table = table.Replace("{websites}", headEbayUK);
+                                    foreach (var seed in _keywordlist)
                                     {
                                         if (Globals.cancelled)
                                         {
                                             break;
                                         }
-                                        _mainkeyword = kewrd;
-                                        List<String> list = GetEbayKeyword(kewrd, "uk");
+                                        _mainkeyword = seed;
+                                        List<String> list = GetEbayKeyword(seed, "uk");
 
                                         foreach (var res in list)
                                         {
@@ -1169,7 +1169,7 @@ namespace SolraRia
                                                 }
                                                 Globals.Wait.Invoke((MethodInvoker)(() =>
                                                 {
-                                                    Globals.Wait.progress.Text = "Fetching Keywords from Ebay UK..\nKeyword: " + re + "\nSeed Keyword: " + kewrd;
+                                                    Globals.Wait.progress.Text = "Fetching Keywords from Ebay UK..\nKeyword: " + re + "\nSeed Keyword: " + seed;
                                                     Globals.Wait.progressBar.Maximum = subdata.Count;
                                                     Globals.Wait.progressBar.Value = j;
                                                 }));
@@ -1183,7 +1183,7 @@ namespace SolraRia
                                                 {
                                                     keyword.KeywordName = re;
                                                     keyword.EbayRankUK = GetRank(subdata.Count, j);
-                                                    keyword.SeedKeyword = kewrd;
+                                                    keyword.SeedKeyword = seed;
                                                     _finalcol.Add(keyword);
                                                 }
 
@@ -1201,16 +1201,16 @@ namespace SolraRia
                                     {
                                         break;
                                     }
-                                    string headd11 = "<th class='w10'><div>" + item.ToString() + "<a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + t.ToString() + "\");'> <img src='Images/arrowtop.png' class='arrowtop' /></a> <a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + f.ToString() + "\");'> <img src='Images/arrowbtm.png'class='arrowbtm' /></a></div></th>{websites}";
-                                    table = table.Replace("{websites}", headd11);
-                                    foreach (var kewrd in _keywordlist)
+                                    string headEbayAU = "<th class='w10'><div>" + item.ToString() + "<a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + t.ToString() + "\");'> <img src='Images/arrowtop.png' class='arrowtop' /></a> <a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + f.ToString() + "\");'> <img src='Images/arrowbtm.png'class='arrowbtm' /></a></div></th>{websites}";
+                                    table = table.Replace("{websites}", headEbayAU);
+                                    foreach (var seed in _keywordlist)
                                     {
                                         if (Globals.cancelled)
                                         {
                                             break;
                                         }
-                                        _mainkeyword = kewrd;
-                                        List<String> list = GetEbayKeyword(kewrd, "au");
+                                        _mainkeyword = seed;
+                                        List<String> list = GetEbayKeyword(seed, "au");
 
                                         foreach (var res in list)
                                         {
@@ -1224,7 +1224,7 @@ namespace SolraRia
                                                 }
                                                 Globals.Wait.Invoke((MethodInvoker)(() =>
                                                 {
-                                                    Globals.Wait.progress.Text = "Fetching Keywords from Ebay AU..\nKeyword: " + re + "\nSeed Keyword: " + kewrd;
+                                                    Globals.Wait.progress.Text = "Fetching Keywords from Ebay AU..\nKeyword: " + re + "\nSeed Keyword: " + seed;
                                                     Globals.Wait.progressBar.Maximum = subdata.Count;
                                                     Globals.Wait.progressBar.Value = j;
                                                 }));
@@ -1238,7 +1238,7 @@ namespace SolraRia
                                                 {
                                                     keyword.KeywordName = re;
                                                     keyword.EbayRankAU = GetRank(subdata.Count, j);
-                                                    keyword.SeedKeyword = kewrd;
+                                                    keyword.SeedKeyword = seed;
                                                     _finalcol.Add(keyword);
                                                 }
 
@@ -1256,16 +1256,16 @@ namespace SolraRia
                                     {
                                         break;
                                     }
-                                    string headd12 = "<th class='w10'><div>" + item.ToString() + "<a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + t.ToString() + "\");'> <img src='Images/arrowtop.png' class='arrowtop' /></a> <a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + f.ToString() + "\");'> <img src='Images/arrowbtm.png'class='arrowbtm' /></a></div></th>{websites}";
-                                    table = table.Replace("{websites}", headd12);
-                                    foreach (var kewrd in _keywordlist)
+                                    string headEbayIN = "<th class='w10'><div>" + item.ToString() + "<a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + t.ToString() + "\");'> <img src='Images/arrowtop.png' class='arrowtop' /></a> <a href='#' onclick='window.external.Sort(\"" + item + "\",\"" + f.ToString() + "\");'> <img src='Images/arrowbtm.png'class='arrowbtm' /></a></div></th>{websites}";
+                                    table = table.Replace("{websites}", headEbayIN);
+                                    foreach (var seed in _keywordlist)
                                     {
                                         if (Globals.cancelled)
                                         {
                                             break;
                                         }
-                                        _mainkeyword = kewrd;
-                                        List<String> list = GetEbayKeyword(kewrd, "in");
+                                        _mainkeyword = seed;
+                                        List<String> list = GetEbayKeyword(seed, "in");
 
                                         foreach (var res in list)
                                         {
@@ -1279,7 +1279,7 @@ namespace SolraRia
                                                 }
                                                 Globals.Wait.Invoke((MethodInvoker)(() =>
                                                 {
-                                                    Globals.Wait.progress.Text = "Fetching Keywords from Ebay IN..\nKeyword: " + re + "\nSeed Keyword: " + kewrd;
+                                                    Globals.Wait.progress.Text = "Fetching Keywords from Ebay IN..\nKeyword: " + re + "\nSeed Keyword: " + seed;
                                                     Globals.Wait.progressBar.Maximum = subdata.Count;
                                                     Globals.Wait.progressBar.Value = j;
                                                 }));
@@ -1294,7 +1294,7 @@ namespace SolraRia
                                                 {
                                                     keyword.KeywordName = re;
                                                     keyword.EbayRankIN = GetRank(subdata.Count, j);
-                                                    keyword.SeedKeyword = kewrd;
+                                                    keyword.SeedKeyword = seed;
                                                     _finalcol.Add(keyword);
                                                 }
 
@@ -1338,7 +1338,7 @@ namespace SolraRia
         /// </summary>
         public string Sort(string region, string orderby)
         {
-            var tingletabledata = "";
+            var bodydata = "";
             var keywords = webBrowser1.Document.GetElementById("keywords");
             // A name that matches no case leaves the order unchanged but still re-renders. OrderBy
             // and OrderByDescending are stable, so entries with equal values keep their previous
@@ -1527,7 +1527,7 @@ namespace SolraRia
             foreach (var item in _finalcol)
             {
 
-                tingletabledata = tingletabledata + "<tr class='tbltext'><td> <a href='#' onclick='window.external.GoogleChart(\"" + ScriptText(item.KeywordName) + "\");' class='googlechart' > " + HtmlText(item.KeywordName) + "</a></td><td class='w10'>" + HtmlText(item.SeedKeyword) + "</td>" +
+                bodydata = bodydata + "<tr class='tbltext'><td> <a href='#' onclick='window.external.GoogleChart(\"" + ScriptText(item.KeywordName) + "\");' class='googlechart' > " + HtmlText(item.KeywordName) + "</a></td><td class='w10'>" + HtmlText(item.SeedKeyword) + "</td>" +
                            (_websitelists.Contains(WebSites.AmazonUK) ? " <td class='w10'> <div>" + item.AmazonRankUK + "</div></td>" : "")
                             + (_websitelists.Contains(WebSites.AmazonUS) ? " <td class='w10'>" + item.AmazonRankUS + "</td>" : "")
 
@@ -1554,7 +1554,7 @@ namespace SolraRia
             }
             // Renders into a copy of the template, leaving table with its placeholders for the
             // next call.
-            keywords.InnerHtml = table.Replace("{data}", tingletabledata).Replace("{websites}", "");
+            keywords.InnerHtml = table.Replace("{data}", bodydata).Replace("{websites}", "");
             webBrowser1.Document.GetElementById("count").InnerHtml = "Total:" + _finalcol.Count.ToString();
 
 
