@@ -21,7 +21,7 @@ namespace SolraRia.Forms
         /// HTML table template with a {data} placeholder for the rows. Only the HTML export uses
         /// it.
         /// </summary>
-        string table1;
+        string table;
         public ExportResult()
         {
             InitializeComponent();
@@ -35,7 +35,7 @@ namespace SolraRia.Forms
         {
             _finalcol = finalcol;
             _websitelists = web;
-            table1 = tbl;
+            table = tbl;
             InitializeComponent();
         }
 
@@ -83,8 +83,6 @@ namespace SolraRia.Forms
                     export.ShowDialog(this);
                     break;
             }
-
-            List<Keyword> exportlist = _finalcol;
 
             StringBuilder js = new StringBuilder();
 
@@ -135,7 +133,7 @@ namespace SolraRia.Forms
                     { csv.WriteField("Walmart"); js.Append(","); }
                 csv.WriteField("Score"); js.Append(",");
                 csv.NextRecord();
-                foreach (var val in exportlist)
+                foreach (var val in _finalcol)
                 {
                     // CsvWriter quotes fields that contain commas, quotes or line breaks, so
                     // keyword text needs no escaping here.
@@ -183,7 +181,7 @@ namespace SolraRia.Forms
                 csv.Dispose();
                 file.Close();
             }
-            else if (exportType==3 && !string.IsNullOrEmpty(export.FileName) && exportFileType == ExportType.Html)
+            else if (!string.IsNullOrEmpty(export.FileName) && exportFileType == ExportType.Html)
             {
                 // Page shell for the saved file. Its {data} placeholder receives the filled table.
                 // Bootstrap and jQuery load from CDNs when the file is opened. resize() sets the
@@ -296,7 +294,7 @@ function resize() {
                 string val = "";
                 foreach (var co in _finalcol)
                 {
-                    // Cell order must match the header columns in table1, or values land under the
+                    // Cell order must match the header columns in table, or values land under the
                     // wrong site.
                     val = val + "<tr class='tbltext'><td class='w20'> " + System.Net.WebUtility.HtmlEncode(co.KeywordName) + "</td>" + "<td class='w10'>" + System.Net.WebUtility.HtmlEncode(co.SeedKeyword) + "</td>"+
 
@@ -320,9 +318,9 @@ function resize() {
                 }
 
                 // Replace matches exact text, so each spacing variant of the sort-arrow markup is
-                // listed separately. {websites} is blanked out. The rows fill table1 first, then
+                // listed separately. {websites} is blanked out. The rows fill table first, then
                 // the whole table goes into the page shell.
-                var t = table1.Replace("{data}", val).Replace("{websites}", "").Replace("<img src='Images/arrowtop.png' class='arrowtop'/>", "").
+                var t = table.Replace("{data}", val).Replace("{websites}", "").Replace("<img src='Images/arrowtop.png' class='arrowtop'/>", "").
                     Replace("<img src='Images/arrowbtm.png' class='arrowbtm' />", "").Replace("<img src='Images/arrowbtm.png'class='arrowbtm'class='arrowbtm' />", "")
                     .Replace("<img src='Images/arrowtop.png' class='arrowtop' />", "").Replace("<img src='Images/arrowbtm.png'class='arrowbtm' />", "");
                 var content = simpleTable.Replace("{data}", t);
