@@ -2329,7 +2329,7 @@ namespace SolraRia
 
         #endregion export
 
-        #region coman
+        #region common
 
         /// <summary>
         /// Opens a link in the system's default handler (through xdg-open on Unix, where Mono's
@@ -2409,7 +2409,7 @@ namespace SolraRia
             Globals.ExportResult.Show();
         }
 
-        #endregion coman
+        #endregion common
 
         /// <summary>
         /// Any close of the main form ends the process at once with exit code 0. This also stops a

@@ -38,7 +38,7 @@ namespace SolraRia.Forms
             close.TabIndex = 1;
             close.TabStop = false;
             close.UseVisualStyleBackColor = false;
-            close.Click += new System.EventHandler(this.button1_Click);
+            close.Click += new System.EventHandler(this.close_Click);
             // 
             // GoogleChartBrowser1
             // 

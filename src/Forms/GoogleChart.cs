@@ -63,7 +63,7 @@ namespace SolraRia.Forms
             GoogleChartBrowser1.DocumentText = html;
         }
 
-        private void button1_Click(object sender, EventArgs e)
+        private void close_Click(object sender, EventArgs e)
         {
             Close();
         }
