@@ -1336,14 +1336,14 @@ namespace SolraRia
         /// string. It replaces _finalcol with a sorted copy and re-renders the whole table from the
         /// working template. The return value goes back to the calling script and is always empty.
         /// </summary>
-        public string Sort(string region, string orderby)
+        public string Sort(string column, string orderby)
         {
             var bodydata = "";
             var keywords = webBrowser1.Document.GetElementById("keywords");
             // A name that matches no case leaves the order unchanged but still re-renders. OrderBy
             // and OrderByDescending are stable, so entries with equal values keep their previous
             // relative order.
-            switch (region)
+            switch (column)
             {
                 case "AmazonUK":
                     // For site columns, "False" sorts ascending and any other string sorts
