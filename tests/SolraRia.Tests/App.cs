@@ -147,8 +147,7 @@ namespace SolraRia.Tests
         }
 
         /// <summary>
-        /// Answers the open save dialog as a person would: types the file name and presses Save, or
-        /// presses Cancel where path is null.
+        /// Answers the open save dialog as a person would: types the file name and presses Save.
         /// </summary>
         public void Save(string path)
         {
@@ -156,9 +155,8 @@ namespace SolraRia.Tests
             dialog.Invoke((Action)(() =>
             {
                 List<Control> controls = All(dialog).ToList();
-                if (path != null)
-                    controls.OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
-                controls.OfType<Button>().Single(b => b.Text.Replace("&", "") == (path == null ? "Cancel" : "Save")).PerformClick();
+                controls.OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+                controls.OfType<Button>().Single(b => b.Text.Replace("&", "") == "Save").PerformClick();
             }));
             Until(() => dialog.IsDisposed || !Ui(() => dialog.Visible));
         }
